@@ -1,0 +1,150 @@
+using System;
+using System.Xml;
+using System.Xml.XPath;
+
+namespace DbView
+{
+	/// <summary>
+	/// Summary description for connInfo.
+	/// </summary>
+	public class connInfo
+	{
+		public string Name = "";
+		public string Server = "";
+		public string Database = "";
+		public string UID = "";
+		public string PWD = "";
+
+		bool Deleted = false;
+
+		private XmlNode m_Node;
+
+		public connInfo()
+		{
+		}
+
+		/// <summary>
+		/// All five attributes must be present, or the Value access throws.
+		/// </summary>
+		public connInfo(XmlNode node)
+		{
+			m_Node = node;
+			Name = node.Attributes["name"].Value;
+			Server = node.Attributes["srvr"].Value;
+			Database = node.Attributes["db"].Value;
+			UID = node.Attributes["uid"].Value;
+			PWD = node.Attributes["pwd"].Value;
+		}
+
+		/// <summary>
+		/// With a name containing ".mdf", the name is used as the file to attach on a local
+		/// SQLEXPRESS user instance. Otherwise an empty UID selects Windows authentication.
+		/// </summary>
+		public string connectionString
+		{
+			get
+			{
+				if (IsExpress)
+				{
+					return string.Format(@"Data Source=.\SQLEXPRESS;AttachDbFilename={0};Integrated Security=True;Connect Timeout=30;User Instance=True", Name);
+				}
+				if (UID.Length == 0)
+				{
+					return string.Format("data source={0};initial catalog={1};Trusted_Connection=yes;", Server, Database);
+				}
+
+				string format = "data source={0};initial catalog={1};user id={2};password={3}";
+				return string.Format(format, Server, Database, UID, PWD);
+			}
+		}
+
+		public bool IsExpress
+		{
+			get
+			{
+				// Case-insensitive substring test, so ".mdf" anywhere in the name counts.
+				if (Name.ToUpper().IndexOf(".MDF") == -1)
+				{
+					return false;
+				}
+				return true;
+			}
+		}
+
+		public bool IsValid
+		{
+			get
+			{
+				if (Name.Length == 0)
+				{
+					return false;
+				}
+				
+				if (IsExpress)
+				{
+					return true;
+				}
+
+				if (Server.Length == 0 || Database.Length == 0)
+				{
+					return false;
+				}
+
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Writes the fields back to the XML node, creating the node on first save, or removes the
+		/// node once the connection is deleted.
+		/// </summary>
+		public void RefreshNode()
+		{
+			if (!Deleted)
+			{
+				if (m_Node == null)
+				{
+					m_Node = ConfigDoc.Instance.CreateNewRecordInGroup("Connections");
+				}
+				// Clears the old attributes so that only the five written below remain.
+				m_Node.RemoveAll();
+
+				ConfigDoc.Instance.AddAttribute(m_Node, "name", Name);
+				ConfigDoc.Instance.AddAttribute(m_Node, "srvr", Server);
+				ConfigDoc.Instance.AddAttribute(m_Node, "db", Database);
+				ConfigDoc.Instance.AddAttribute(m_Node, "uid", UID);
+				ConfigDoc.Instance.AddAttribute(m_Node, "pwd", PWD);
+			}
+			else
+			{
+				if (m_Node != null)
+				{
+					m_Node.ParentNode.RemoveChild(m_Node);
+				}
+			}
+		}
+
+		public void Delete()
+		{
+			Deleted = true;
+			RefreshNode();
+		}
+
+		/// <summary>
+		/// Reorders the XML nodes so the document order follows the order given to
+		/// UpdateConnectionList.
+		/// </summary>
+		public void MoveToEnd()
+		{
+			if (m_Node == null)
+			{
+				return;
+			}
+			XmlNode parent = m_Node.ParentNode;
+			if (m_Node != parent.LastChild)
+			{
+				parent.InsertAfter(m_Node, parent.LastChild);
+			}
+		}
+	}
+}
