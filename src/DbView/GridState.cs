@@ -11,7 +11,7 @@ namespace DbView
 		public bool m_search_source = false;
 
 		public int m_special_view = 0;
-		public MainForm.DisplayType m_DisplayType = MainForm.DisplayType.Native;
+		public MainForm.DisplayType m_DisplayType = MainForm.DisplayType.CustomView;
 
 		public int m_seq;
 		public int m_grid_row;
@@ -40,12 +40,12 @@ namespace DbView
 		}
 
 		/// <summary>
-		/// Native views are named by their view name, and special displays by their DisplayType
+		/// Custom views are named by their view name, and special displays by their DisplayType
 		/// name.
 		/// </summary>
 		public string decodeSpecial()
 		{
-			return (m_DisplayType == MainForm.DisplayType.Native)
+			return (m_DisplayType == MainForm.DisplayType.CustomView)
 				? m_view_name
 				: m_DisplayType.ToString();
 		}

@@ -7,7 +7,7 @@ namespace DbView
 	/// <summary>
 	/// Summary description for connInfo.
 	/// </summary>
-	public class connInfo
+	public class connInfo : IServerDatabase
 	{
 		public string Name = "";
 		public string Server = "";
@@ -21,6 +21,18 @@ namespace DbView
 
 		public connInfo()
 		{
+		}
+
+		string IServerDatabase.Server
+		{
+			get { return Server; }
+			set { Server = value; }
+		}
+
+		string IServerDatabase.Database
+		{
+			get { return Database; }
+			set { Database = value; }
 		}
 
 		/// <summary>
