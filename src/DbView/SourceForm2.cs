@@ -323,10 +323,10 @@ namespace DbView
 			int CurrentSelPos = theSource.SelectionStart;
 			// always search from start of find text  
 			string targetString = theSource.Text;
-			// Searching from past the current match means a repeated Next moves on instead of
-			// finding the same match again. With the caret at 0 after a fresh find, a match at
-			// position 0 is skipped at first and only reached through wrap-around.
-			CurrentSelPos = FindNext(targetString, CurrentSelPos + m_SearchText.Length);
+			// Searching from the end of the current selection means a repeated Next moves on
+			// instead of finding the same match again, while a fresh find (caret at 0, nothing
+			// selected) still finds a match at position 0.
+			CurrentSelPos = FindNext(targetString, CurrentSelPos + theSource.SelectionLength);
 			if (CurrentSelPos >= 0)
 			{
 				theSource.SelectionStart = CurrentSelPos;
