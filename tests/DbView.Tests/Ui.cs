@@ -79,6 +79,57 @@ namespace DbView.Tests
         }
 
         /// <summary>
+        /// Starts the program's main window on a stored connection and waits for its first fetch.
+        /// </summary>
+        public static MainForm OpenMainForm(string connection)
+        {
+            MainForm form = new MainForm(connection);
+            form.Show();
+            PumpUntil(() => form.Data != null);
+            return form;
+        }
+
+        /// <summary>
+        /// Runs a user action on the main window and waits for the fetch it starts.
+        /// </summary>
+        public static void Fetch(MainForm form, Action action)
+        {
+            System.Data.DataSet before = form.Data;
+            action();
+            PumpUntil(() => form.Data != before);
+        }
+
+        public static string StatusPane(MainForm form, int pane)
+        {
+            return Find<StatusBar>(form, "statusBar1").Panels[pane].Text;
+        }
+
+        /// <summary>
+        /// The grid's rows as shown, each as its cells' text joined by spaces.
+        /// </summary>
+        public static string[] Rows(MainForm form)
+        {
+            List<string> rows = new List<string>();
+            foreach (DataGridViewRow row in form.Grid.Rows)
+            {
+                List<string> cells = new List<string>();
+                foreach (DataGridViewCell cell in row.Cells)
+                    cells.Add(Convert.ToString(cell.Value));
+                rows.Add(string.Join(" ", cells));
+            }
+            return rows.ToArray();
+        }
+
+        public static void ClickPopup(MainForm form, string text)
+        {
+            MenuItem found = null;
+            foreach (MenuItem item in form.Grid.ContextMenu.MenuItems)
+                if (item.Text == text)
+                    found = item;
+            found.PerformClick();
+        }
+
+        /// <summary>
         /// Writes the program's config file with the given connections (name, server, database,
         /// user, password each).
         /// </summary>
