@@ -90,6 +90,16 @@ namespace DbView
         }
 
         /// <summary>
+        /// Profile is the default item, so a double-click on a row profiles its table.
+        /// handler_list[3] and [4] are MainForm's Profile and Profile all.
+        /// </summary>
+        protected override void AddExtraPopupItems(ContextMenu menu, EventHandler[] handler_list)
+        {
+            menu.MenuItems.Add("Profile", handler_list[3]).DefaultItem = true;
+            menu.MenuItems.Add("Profile all", handler_list[4]);
+        }
+
+        /// <summary>
         /// Records the sort to apply to later fetches.
         /// </summary>
         public void UpdateSort(string column, bool descending)

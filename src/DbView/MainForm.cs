@@ -69,6 +69,10 @@ namespace DbView
         private System.Windows.Forms.MenuItem miHelpEmail;
         private System.Windows.Forms.Button btnClear;
         private System.Windows.Forms.MenuItem editCopy;
+        private System.Windows.Forms.MenuItem menuView;
+        private System.Windows.Forms.MenuItem viewTables;
+        private System.Windows.Forms.MenuItem viewBack;
+        private System.Windows.Forms.MenuItem viewForward;
 
         public enum DisplayType
         {
@@ -851,6 +855,16 @@ namespace DbView
             DataRow selectedRow;
             int nSelected = getSelectedRow(out selectedRow);
 
+            // One table: the selected row's. All: every table in the grid's current list, once.
+            ArrayList tables = new ArrayList();
+            if (!bShowAll)
+                tables.Add(GetTableName());
+            else
+                foreach (DataRowView drv in theDset.Tables[0].DefaultView)
+                    if (!tables.Contains(drv.Row[0].ToString()))
+                        tables.Add(drv.Row[0].ToString());
+
+            UpdateViewCache(DisplayType.Profile, new DbViewProfile(m_Model, this.results, (string[])tables.ToArray(typeof(string))));
             m_NewState.m_DisplayType = DisplayType.Profile;
             changeView(m_NewState);
         }
@@ -1496,6 +1510,10 @@ namespace DbView
             this.menuItem2 = new System.Windows.Forms.MenuItem();
             this.editCopyGrid = new System.Windows.Forms.MenuItem();
             this.editCopy = new System.Windows.Forms.MenuItem();
+            this.menuView = new System.Windows.Forms.MenuItem();
+            this.viewTables = new System.Windows.Forms.MenuItem();
+            this.viewBack = new System.Windows.Forms.MenuItem();
+            this.viewForward = new System.Windows.Forms.MenuItem();
             this.menuItem5 = new System.Windows.Forms.MenuItem();
             this.miHelpAbout = new System.Windows.Forms.MenuItem();
             this.menuItem4 = new System.Windows.Forms.MenuItem();
@@ -1531,6 +1549,7 @@ namespace DbView
             this.mainMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.File,
             this.menuItem2,
+            this.menuView,
             this.menuItem5});
             // 
             // File
@@ -1592,9 +1611,36 @@ namespace DbView
             this.editCopy.Text = "&Copy";
             this.editCopy.Click += new System.EventHandler(this.editCopy_Click);
             // 
+            // menuView
+            // 
+            this.menuView.Index = 2;
+            this.menuView.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.viewTables,
+            this.viewBack,
+            this.viewForward});
+            this.menuView.Text = "&View";
+            // 
+            // viewTables
+            // 
+            this.viewTables.Index = 0;
+            this.viewTables.Text = "&Tables";
+            this.viewTables.Click += new System.EventHandler(this.schemaTables_Click);
+            // 
+            // viewBack
+            // 
+            this.viewBack.Index = 1;
+            this.viewBack.Text = "&Back";
+            this.viewBack.Click += new System.EventHandler(this.actionNavigateBack_Click);
+            // 
+            // viewForward
+            // 
+            this.viewForward.Index = 2;
+            this.viewForward.Text = "&Forward";
+            this.viewForward.Click += new System.EventHandler(this.actionNavigateForwards_Click);
+            // 
             // menuItem5
             // 
-            this.menuItem5.Index = 2;
+            this.menuItem5.Index = 3;
             this.menuItem5.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.miHelpAbout,
             this.menuItem4,
