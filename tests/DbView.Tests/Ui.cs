@@ -54,7 +54,9 @@ namespace DbView.Tests
             timer.Interval = 100;
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+                Form[] forms = new Form[Application.OpenForms.Count];
+                ((System.Collections.ICollection)Application.OpenForms).CopyTo(forms, 0);
+                foreach (Form form in forms)
                 {
                     if (!form.Modal)
                         continue;
@@ -65,12 +67,6 @@ namespace DbView.Tests
             };
             timer.Start();
             return timer;
-        }
-
-        static IEnumerable<Form> Cast(this FormCollection forms)
-        {
-            foreach (Form form in forms)
-                yield return form;
         }
 
         public static T Find<T>(Control parent, string name) where T : Control
