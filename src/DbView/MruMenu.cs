@@ -122,9 +122,8 @@ namespace DbView
             if (number > 0)
             {
                 MenuItem menuItem = MenuItems[StartIndex + number];
-                int start = StartIndex;
                 MenuItems.Remove(menuItem);
-                MenuItems.Add(start, menuItem);
+                MenuItems.Add(StartIndex, menuItem);
                 SetFirstFile(menuItem);
             }
         }
