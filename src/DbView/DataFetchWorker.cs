@@ -22,6 +22,7 @@ namespace DbView
 		public DataFetchWorker(ContainerControl sender, System.Delegate senderDelegate, ThreadProcessState state)
 			: base(sender, senderDelegate, state)
 		{
+			m_state = state;
 		}
 
 		public string Sql
@@ -61,8 +62,8 @@ namespace DbView
 		}
 
 		/// <summary>
-		/// Runs on the worker thread. Only DbViewApplicationException is caught and reported
-		/// through processState; other exceptions propagate.
+		/// Runs on the worker thread. Only DbViewApplicationException is caught here and reported
+		/// through processState; WorkerBase reports any other exception the same way.
 		/// </summary>
 		protected override void DoWorkStep(ThreadProcessState processState)
 		{
@@ -80,7 +81,7 @@ namespace DbView
 		}
 
 		/// <summary>
-		/// Valid only after DoWorkStep has started, because m_state is set there.
+		/// Cancels only a fetch that is working.
 		/// </summary>
 		public void Cancel()
 		{

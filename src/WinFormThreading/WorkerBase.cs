@@ -176,13 +176,22 @@ namespace WinFormThreading
 		/// </summary>
 		protected virtual void LocalRunProcess()
 		{
-			m_processState.start();
-			// The abort check runs before each step. A step that cancels or errors therefore ends
-			// the loop once it returns.
+			// A cancel that came before the thread got here is kept.
+			if (!m_processState.IsCancelled)
+				m_processState.start();
+			// The abort check runs before each step. A step that cancels, errors or throws
+			// therefore ends the loop once it returns.
 			for (int i = 0; i < m_processState.TotalSteps && !m_processState.IsAborted; i++)
 			{
 				m_processState.CurrentStep = i;
-				DoWorkStep(m_processState);
+				try
+				{
+					DoWorkStep(m_processState);
+				}
+				catch (Exception ex)
+				{
+					m_processState.setError(ex);
+				}
 
 				// The intermediate callback is skipped after the last step because the final
 				// callback below always fires. For example, TotalSteps=3 with no abort gives

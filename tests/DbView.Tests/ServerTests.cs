@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using Xunit;
@@ -30,6 +31,25 @@ namespace DbView.Tests
                     Assert.Equal(m_Server.Server + ".shop", Ui.StatusPane(form, 0));
                     Assert.Equal("Tables", Ui.StatusPane(form, 1));
                     Assert.Equal("1/3", Ui.StatusPane(form, 2));
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void MainForm_OnAServerTheClientCannotOpen_ShowsTheErrorAndStaysReady()
+        {
+            Ui.WriteConfig(new[] { "local", @"(localdb)\MSSQLLocalDB", "shop", "sa", "secret" });
+            Ui.Run(() =>
+            {
+                List<string> messages = new List<string>();
+                using (Timer closer = Ui.CloseDialogs(messages))
+                using (MainForm form = new MainForm("local"))
+                {
+                    form.Show();
+                    Ui.PumpUntil(() => messages.Count > 0);
+                    Assert.Contains("LocalDB", messages[0]);
+                    Assert.Equal("&Search", Ui.Find<Button>(form, "btnGo").Text);
                     form.Close();
                 }
             });
