@@ -280,7 +280,9 @@ namespace DbView
 				searchStartPos = foundPos + searchVariable.Length;
 			}
 
-			// Now insert highlite code into the original text
+			// Now insert highlite code into the escaped text, at the escaped form of each position
+			string text = source;
+			source = RtfEscape(text);
 			for(int loopPos = 0; loopPos < foundTextPos.Count; loopPos++)
 			{
 				// Walks the list from the last match backwards, so inserting text never shifts the
@@ -288,12 +290,31 @@ namespace DbView
 				int i = foundTextPos.Count - loopPos - 1;	// do the lower positions first so previous insertions don't get moved
 				// The closing code goes in first so the match start position still holds for the
 				// opening insert on the next line.
-				source = source.Insert(((int)foundTextPos[i]) + searchVariable.Length, @"\cf1\b0 ");
-				source = source.Insert(((int)foundTextPos[i]), @"\b\cf2 ");
+				source = source.Insert(RtfEscape(text.Substring(0, ((int)foundTextPos[i]) + searchVariable.Length)).Length, @"\cf1\b0 ");
+				source = source.Insert(RtfEscape(text.Substring(0, (int)foundTextPos[i])).Length, @"\b\cf2 ");
 			}
 
 			// Each newline becomes an RTF \line so line breaks survive in the RTF body.
 			return source.Replace("\n", @"\line"+"\n");
+		}
+
+		/// <summary>
+		/// Plain text as RTF body text: backslashes and braces are escaped, and characters beyond
+		/// ASCII become \uN? codes.
+		/// </summary>
+		private static string RtfEscape(string text)
+		{
+			System.Text.StringBuilder rtf = new System.Text.StringBuilder();
+			foreach (char c in text)
+			{
+				if (c == '\\' || c == '{' || c == '}')
+					rtf.Append('\\').Append(c);
+				else if (c > 127)
+					rtf.AppendFormat(@"\u{0}?", (short)c);
+				else
+					rtf.Append(c);
+			}
+			return rtf.ToString();
 		}
 
 		private void onFind()

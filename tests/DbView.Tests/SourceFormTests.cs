@@ -47,5 +47,23 @@ namespace DbView.Tests
                 }
             });
         }
+
+        [Fact]
+        public void Find_KeepsBackslashesBracesAndAccentsOfTheSource()
+        {
+            Ui.Run(() =>
+            {
+                const string text = "select '\\b{x}' -- caf\u00e9 abc\nand abc";
+                using (SourceForm2 form = new SourceForm2("dbo.Proc", text, ""))
+                {
+                    form.Show();
+                    RichTextBox source = Ui.Find<RichTextBox>(form, "theSource");
+                    Ui.Find<TextBox>(form, "textSearch").Text = "abc";
+                    Ui.Find<Button>(form, "btnFind").PerformClick();
+                    Assert.Equal(text, source.Text);
+                    Assert.Equal(text.IndexOf("abc"), source.SelectionStart);
+                }
+            });
+        }
     }
 }
