@@ -99,9 +99,8 @@ namespace DbView
 			ConfigFileWatcher = new FileSystemWatcher();
 			ConfigFileWatcher.Path = Path.GetDirectoryName(XmlConfigFile);
 			ConfigFileWatcher.Filter = Path.GetFileName(XmlConfigFile);
-			// Only creation-time changes raise events, so an ordinary rewrite in place may not
-			// trigger a reload.
-			ConfigFileWatcher.NotifyFilter = NotifyFilters.CreationTime;
+			// A new file or a rewrite in place raises an event.
+			ConfigFileWatcher.NotifyFilter = NotifyFilters.CreationTime | NotifyFilters.LastWrite;
 			ConfigFileWatcher.Changed += new FileSystemEventHandler(ConfigFileWatcher_Changed);
 			ConfigFileWatcher.EnableRaisingEvents = true;
 		}
@@ -112,7 +111,7 @@ namespace DbView
 		/// </summary>
 		public void LoadAllConfigFromFile()
 		{
-			// Any failure to load or port is swallowed, so the model can be left with no
+			// A failure to load or port is shown to the user; the model can then be left with no
 			// connections or with a partly loaded state.
 			try
 			{
@@ -121,8 +120,9 @@ namespace DbView
 
 				LoadConnections();
 			}
-			catch(Exception )
+			catch(Exception ex)
 			{
+				MessageBox.Show(ex.Message, XmlConfigFile, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 		}
 
@@ -210,12 +210,17 @@ namespace DbView
 		/// <param name="e"></param>
 		private void ConfigFileWatcher_Changed(object source, FileSystemEventArgs e)
 		{
+			// The reload runs on the main form's thread, which uses the config and the connections,
+			// and only while that form lives.
+			if (m_AppForm == null || !m_AppForm.IsHandleCreated)
+				return;
 			// A wait of 0.5 to 2.5 seconds lets the writer finish with the file before it is
 			// reread. This runs on the watcher's thread, not the UI thread.
 			Random rnd = new Random();
 			int rndVal = (int) (2000.0*rnd.NextDouble());
 			System.Threading.Thread.Sleep(500 + rndVal);
-			LoadAllConfigFromFile();
+			if (m_AppForm.IsHandleCreated)
+				m_AppForm.BeginInvoke(new MethodInvoker(LoadAllConfigFromFile));
 		}
 
 		/// <summary>

@@ -60,6 +60,25 @@ namespace DbView.Tests
         }
 
         [Fact]
+        public void MainForm_ReloadsTheConnections_WhenAnotherProgramRewritesTheConfigFile()
+        {
+            Ui.WriteConfig(new[] { "a", "srv", "db", "u", "p" });
+            Ui.Run(() =>
+            {
+                List<string> messages = new List<string>();
+                using (Timer closer = Ui.CloseDialogs(messages))
+                using (MainForm form = new MainForm(""))
+                {
+                    form.Show();
+                    Ui.WriteConfig(new[] { "a", "srv", "db", "u", "p" }, new[] { "b", "srv", "db2", "u", "p" });
+                    Ui.PumpUntil(() => form.Model.ConnectionList.Count == 2, 10);
+                    Assert.Equal("db2", form.Model.ConnectionList["b"].Database);
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
         public void RecentList_KeepsTheNewestEntries_AndComesBackFromTheRegistry()
         {
             const string key = @"SOFTWARE\DbViewTests\MRU";
