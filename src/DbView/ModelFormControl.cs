@@ -72,8 +72,8 @@ namespace DbView
 				}
 			}
 
-			// Reached with an empty list too. curSel is then the old index, which may be -1.
-			combo.SelectedIndex = curSel;
+			// Reached with an empty list too, which is then left with nothing selected.
+			combo.SelectedIndex = curSel < combo.Items.Count ? curSel : -1;
 		}
 
 		/// <summary>

@@ -79,6 +79,20 @@ namespace DbView.Tests
         }
 
         [Fact]
+        public void ConnectionCombo_RebuiltFromAnEmptyList_SelectsNothing()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteConfig();
+                ComboBox combo = new ComboBox();
+                combo.Items.AddRange(new object[] { "a", "b" });
+                combo.SelectedIndex = 1;
+                ModelFormControl.InitialiseConnectionCombo(new Model(Application.UserAppDataPath, null), combo);
+                Assert.Equal(-1, combo.SelectedIndex);
+            });
+        }
+
+        [Fact]
         public void RecentList_KeepsTheNewestEntries_AndComesBackFromTheRegistry()
         {
             const string key = @"SOFTWARE\DbViewTests\MRU";
