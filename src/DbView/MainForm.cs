@@ -33,6 +33,8 @@ namespace DbView
         threadstate m_Threadstate;
         DbViewBase m_vbCustom;
         DataFetchWorker m_CurrentDataThread;
+        // The saved row of a state taken from history, selected once that state's data is shown.
+        int m_RestoreRow = -1;
         CancelOpForm m_CancelWorkForm;
         bool m_WorkingDialogDisplayed;
 
@@ -585,6 +587,14 @@ namespace DbView
                 
             OnRowSelected(0);
 
+            int grid_row = m_RestoreRow;
+            m_RestoreRow = -1;
+            if (grid_row >= this.results.DisplayedRowCount(true) && grid_row < theDset.Tables[0].Rows.Count)
+            {
+                this.results.CurrentCell = this.results.Rows[grid_row].Cells[0];
+                this.results.Rows[grid_row].Selected = true;
+            }
+
             const int pane = 1;
             statusBar1.Panels[pane].Text = make_status_pane_text(m_Model.DbView);
 
@@ -593,6 +603,7 @@ namespace DbView
 
         private void do_table_search_async(GridState newState)
         {
+            m_RestoreRow = -1;
             // Saves pending edits without asking before any fetch replaces the data.
             if (!Commit_Changes())
                 return;
@@ -784,8 +795,8 @@ namespace DbView
 
         /// <summary>
         /// Restores a state taken from history. The connection details are reapplied only when the
-        /// connection differs, and the saved row is reselected only when it lies beyond the visible
-        /// rows and inside the data.
+        /// connection differs, and the saved row is reselected, once the fetch shows the data, only
+        /// when it lies beyond the visible rows and inside the data.
         /// </summary>
         private void ResetState(GridState g)
         {
@@ -808,11 +819,7 @@ namespace DbView
                 m_NewState.CopyContent(g);
                 this.changeView(m_NewState);
 
-                if (grid_row >= this.results.DisplayedRowCount(true) && grid_row < theDset.Tables[0].Rows.Count)
-                {
-                    this.results.CurrentCell = this.results.Rows[grid_row].Cells[0];
-                    this.results.Rows[grid_row].Selected = true;
-                }
+                m_RestoreRow = grid_row;
                 update_popup_menu();
             }
         }
@@ -1004,12 +1011,12 @@ namespace DbView
 		{
 			if (m_Model.DbView.IsReadOnly == false) return;
 			if (e.Alt || e.Control) return;
-			// The key range covers digits and letters. The key name goes into the search box, and
-			// selecting from index 1 leaves the caret after the first character.
+			// The key range covers digits and letters. The key's character goes into the search
+			// box, and selecting from index 1 leaves the caret after the first character.
 			if (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.Z)
 			{
 				this.comboSearchPart.Focus();
-				this.comboSearchPart.Text = e.KeyCode.ToString();
+				this.comboSearchPart.Text = ((char)e.KeyCode).ToString();
 				this.comboSearchPart.Select(1, 1);
 			}
 		}
@@ -1447,6 +1454,9 @@ namespace DbView
         private void results_ColumnHeaderMouseClick(object sender, System.Windows.Forms.DataGridViewCellMouseEventArgs e)
         {
             DataGridView dgv = sender as DataGridView;
+            // A click that leaves no column sorted, such as a right-click, has no sort to pass on.
+            if (dgv.SortedColumn == null)
+                return;
             string name = dgv.SortedColumn.Name;
             string which = dgv.SortOrder.ToString();
 
@@ -1457,14 +1467,21 @@ namespace DbView
 
         private void miHelpEmail_Click(object sender, EventArgs e)
         {
-            EmailForm ef = new EmailForm( this.GetConnectionInfo() );
-            ef.ShowDialog(this);
+            try
+            {
+                using (EmailForm ef = new EmailForm( this.GetConnectionInfo() ))
+                    ef.ShowDialog(this);
+            }
+            catch (DbViewApplicationException ex)
+            {
+                displayExceptionMessage(ex, "Email DBA");
+            }
 		}
 
         private void miHelpAbout_Click(object sender, EventArgs e)
         {
-            AboutBox mb = new AboutBox();
-            mb.ShowDialog( this );
+            using (AboutBox mb = new AboutBox())
+                mb.ShowDialog( this );
         }
 
         /// <summary>
