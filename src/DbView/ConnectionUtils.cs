@@ -47,10 +47,10 @@ namespace DbView
             string result = name;
             if (result != null)
             {
-                result = result.Trim(' ');
                 result = result.Replace("\n", "");
                 result = result.Replace("\r", "");
                 result = result.Replace("\t", "");
+                result = result.Trim(' ');
             }
             return result;
         }

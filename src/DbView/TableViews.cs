@@ -494,11 +494,11 @@ namespace DbView
 			if (m_astrNumberSearchCols.Count == 0)
 				return false;
 
-			// This matches an optional run of comparison characters, then digits, then optional
+			// This matches an optional comparison operator, then digits, then optional
 			// dashes and digits. Only groups 1 and 2 are used, so ">123" stays ">123", "123"
 			// becomes "=123", and "10-20" becomes "=10".
 			string searchRegex =
-				"^([>|<|=]*)(\\d+)([\\-]*)(\\d*)$";
+				"^(<>|<=|>=|<|>|=)?(\\d+)([\\-]*)(\\d*)$";
 			System.Text.RegularExpressions.Regex rex = new System.Text.RegularExpressions.Regex(searchRegex);
 			System.Text.RegularExpressions.Match m = rex.Match(strSeek);
 			if (m.Success)

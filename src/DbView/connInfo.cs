@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Xml;
 using System.Xml.XPath;
 
@@ -60,13 +61,19 @@ namespace DbView
 				{
 					return string.Format(@"Data Source=.\SQLEXPRESS;AttachDbFilename={0};Integrated Security=True;Connect Timeout=30;User Instance=True", Name);
 				}
+				// The builder quotes values that hold ';', '=' or quotes.
+				SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+				builder.DataSource = Server;
+				builder.InitialCatalog = Database;
 				if (UID.Length == 0)
 				{
-					return string.Format("data source={0};initial catalog={1};Trusted_Connection=yes;", Server, Database);
+					builder.IntegratedSecurity = true;
+					return builder.ConnectionString;
 				}
 
-				string format = "data source={0};initial catalog={1};user id={2};password={3}";
-				return string.Format(format, Server, Database, UID, PWD);
+				builder.UserID = UID;
+				builder.Password = PWD;
+				return builder.ConnectionString;
 			}
 		}
 
