@@ -115,7 +115,7 @@ namespace DbView
 			connections.Clear();
 			order.Clear();
 
-			string xpath = string.Format(@"//{0}/{1}","Connections","Connection");
+			string xpath = string.Format(@"//{0}/{1}",ConfigDoc.CFGELM_CONNECTIONS,ConfigDoc.CFGELM_CONNECTION);
 			XmlNodeList nl = ConfigDoc.Instance.SelectNodes(xpath);
 			int pos = 0;
 			foreach(XmlNode node in nl)

@@ -245,21 +245,21 @@ namespace DbView
 			// Missing attributes become "" and missing child elements become empty lists or "", so
 			// every field is non-null.
 			m_Node = node;
-			m_ViewName = ConfigDoc.Instance.AttributeValue(m_Node, "name");
-			m_Table = ConfigDoc.Instance.AttributeValue(m_Node, "table");
-			m_Connection = ConfigDoc.Instance.AttributeValue(m_Node, "conn");
+			m_ViewName = ConfigDoc.Instance.AttributeValue(m_Node, ConfigDoc.CFGATT_NAME);
+			m_Table = ConfigDoc.Instance.AttributeValue(m_Node, ConfigDoc.CFGATT_TABLE);
+			m_Connection = ConfigDoc.Instance.AttributeValue(m_Node, ConfigDoc.CFGATT_CONN);
 
 			m_astrCols = new ArrayList();
 			m_astrFilterCols = new ArrayList();
 			m_astrNumberSearchCols = new ArrayList();
 			m_astrSortCols = new ArrayList();
-			ListToArray(ConfigDoc.Instance.Elements(node, "ViewCol"), m_astrCols);
-			ListToArray(ConfigDoc.Instance.Elements(node, "FilterCol"), m_astrFilterCols);
-			ListToArray(ConfigDoc.Instance.Elements(node, "NumFilterCol"), m_astrNumberSearchCols);
-			ListToArray(ConfigDoc.Instance.Elements(node, "SortCol"), m_astrSortCols);
-			m_strExtraClause = ConfigDoc.Instance.ElementText(node, "Extra");
-			m_strFilterClause = ConfigDoc.Instance.ElementText(node, "Filter");
-			m_strJoinClause = ConfigDoc.Instance.ElementText(node, "Join");
+			ListToArray(ConfigDoc.Instance.Elements(node, ConfigDoc.CFGVIEWDEF_VIEWCOL), m_astrCols);
+			ListToArray(ConfigDoc.Instance.Elements(node, ConfigDoc.CFGVIEWDEF_FILTERCOL), m_astrFilterCols);
+			ListToArray(ConfigDoc.Instance.Elements(node, ConfigDoc.CFGVIEWDEF_NUMFILTERCOL), m_astrNumberSearchCols);
+			ListToArray(ConfigDoc.Instance.Elements(node, ConfigDoc.CFGVIEWDEF_SORTCOL), m_astrSortCols);
+			m_strExtraClause = ConfigDoc.Instance.ElementText(node, ConfigDoc.CFGVIEWDEF_EXTRAINFO);
+			m_strFilterClause = ConfigDoc.Instance.ElementText(node, ConfigDoc.CFGVIEWDEF_FILTER);
+			m_strJoinClause = ConfigDoc.Instance.ElementText(node, ConfigDoc.CFGVIEWDEF_JOINCLAUSE);
 			this.IsPermanent = true;
 		}
 
@@ -278,9 +278,9 @@ namespace DbView
 				// RemoveAll clears attributes as well as children, and the node is then rebuilt
 				// from the fields. Empty clauses are not written, and they read back as "".
 				m_Node.RemoveAll();
-				ConfigDoc.Instance.AddAttribute(m_Node, "name", m_ViewName);
-				ConfigDoc.Instance.AddAttribute(m_Node, "table", m_Table);
-				ConfigDoc.Instance.AddAttribute(m_Node, "conn", m_Connection);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_NAME, m_ViewName);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_TABLE, m_Table);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_CONN, m_Connection);
 
 				foreach (string aCol in m_astrCols)
 				{

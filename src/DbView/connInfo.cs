@@ -42,11 +42,11 @@ namespace DbView
 		public connInfo(XmlNode node)
 		{
 			m_Node = node;
-			Name = node.Attributes["name"].Value;
-			Server = node.Attributes["srvr"].Value;
-			Database = node.Attributes["db"].Value;
-			UID = node.Attributes["uid"].Value;
-			PWD = node.Attributes["pwd"].Value;
+			Name = node.Attributes[ConfigDoc.CFGATT_NAME].Value;
+			Server = node.Attributes[ConfigDoc.CFGATT_SERVER].Value;
+			Database = node.Attributes[ConfigDoc.CFGATT_DATABASE].Value;
+			UID = node.Attributes[ConfigDoc.CFGATT_USER].Value;
+			PWD = node.Attributes[ConfigDoc.CFGATT_PASSWORD].Value;
 		}
 
 		/// <summary>
@@ -123,16 +123,16 @@ namespace DbView
 			{
 				if (m_Node == null)
 				{
-					m_Node = ConfigDoc.Instance.CreateNewRecordInGroup("Connections");
+					m_Node = ConfigDoc.Instance.CreateNewRecordInGroup(ConfigDoc.CFGELM_CONNECTIONS);
 				}
 				// Clears the old attributes so that only the five written below remain.
 				m_Node.RemoveAll();
 
-				ConfigDoc.Instance.AddAttribute(m_Node, "name", Name);
-				ConfigDoc.Instance.AddAttribute(m_Node, "srvr", Server);
-				ConfigDoc.Instance.AddAttribute(m_Node, "db", Database);
-				ConfigDoc.Instance.AddAttribute(m_Node, "uid", UID);
-				ConfigDoc.Instance.AddAttribute(m_Node, "pwd", PWD);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_NAME, Name);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_SERVER, Server);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_DATABASE, Database);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_USER, UID);
+				ConfigDoc.Instance.AddAttribute(m_Node, ConfigDoc.CFGATT_PASSWORD, PWD);
 			}
 			else
 			{
