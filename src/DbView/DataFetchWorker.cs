@@ -69,7 +69,6 @@ namespace DbView
 		{
 			m_state = processState;
 
-			string sql = this.Sql;
 			try
 			{
 				View.GetMainDSet(ConnectionString, SearchText, SearchSource, out m_Dset);

@@ -52,9 +52,7 @@ namespace DbView
 
 		public override string ToString()
 		{
-			string rqd = decodeSpecial();
-
-			return string.Format("{0}.{1} [{2}]", m_connection_tag, rqd, m_search_text);
+			return string.Format("{0}.{1} [{2}]", m_connection_tag, decodeSpecial(), m_search_text);
 		}
 
 		/// <summary>

@@ -289,7 +289,6 @@ namespace DbView
             selectedRow1 = null;
             selectedRow2 = null;
 
-            DataTable dt = this.theDset.Tables[0];
             DataRowView drv;
             int iSelected = 0;
 
@@ -527,8 +526,7 @@ namespace DbView
             results.Visible = false;
 
             results.DataSource = null;
-            bool b = newState.m_DisplayType == DisplayType.Profile;
-            if (b == true)
+            if (newState.m_DisplayType == DisplayType.Profile)
             {
                 results.DefaultCellStyle.WrapMode = DataGridViewTriState.True;
                 results.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
@@ -553,8 +551,6 @@ namespace DbView
             ActivateReadOnly(m_Model.DbView);
             results.Enabled = true;
 
-            string table_name = this.theDset.Tables[0].TableName;
-             
             results.Visible = true;
             if(newState.m_DisplayType != m_CurrentState.m_DisplayType)
             {
@@ -612,8 +608,7 @@ namespace DbView
             // this call does not start a new one; the user has to search again.
             if (this.m_CurrentDataThread != null)
             {
-                DialogResult dlgRes = DialogResult.No;
-                dlgRes = MessageBox.Show("Data fetch is in progress - do you want to cancel that.", "*** Confirm cancel ***", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                DialogResult dlgRes = MessageBox.Show("Data fetch is in progress - do you want to cancel that.", "*** Confirm cancel ***", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
             
                 if (dlgRes == DialogResult.No)
                     return;
@@ -859,9 +854,6 @@ namespace DbView
 
         private void action_Profile(object sender, EventArgs e, bool bShowAll)
         {
-            DataRow selectedRow;
-            int nSelected = getSelectedRow(out selectedRow);
-
             // One table: the selected row's. All: every table in the grid's current list, once.
             ArrayList tables = new ArrayList();
             if (!bShowAll)
@@ -972,7 +964,6 @@ namespace DbView
 
         private void MainForm_RowChanged(object sender, System.Data.DataRowChangeEventArgs e)
         {
-            DataRowAction dra = e.Action;
             m_ViewDirty = true;
         }
 
@@ -1067,7 +1058,6 @@ namespace DbView
                 string strData = row[hti.ColumnIndex].ToString().Trim();
 
                 Clipboard.SetText( strData );
-                int len = strData.Length;
             }
 
 
@@ -1089,7 +1079,6 @@ namespace DbView
             int iColumn; int.TryParse( index, out iColumn);
             results.Columns[iColumn].Tag = ascendingOrDescending;
             this.do_table_search(this.m_NewState);
-            return;
         }
 
         private void results_CurrentCellChanged(object sender, EventArgs e)
@@ -1187,7 +1176,6 @@ namespace DbView
         private void menuHistory_Item_Click( object sender, System.EventArgs e )
         {
             MenuItem mi = (MenuItem)sender;
-            string s = mi.Text;
             GridState g = this.m_Navigation.goBackTo(mi.Text);
             if (g != null)
                 this.ResetState(g);
@@ -1447,8 +1435,6 @@ namespace DbView
 
         private void results_DataError(object sender, System.Windows.Forms.DataGridViewDataErrorEventArgs e)
         {
-            int nRow = e.RowIndex;
- 
         }
 
         private void results_ColumnHeaderMouseClick(object sender, System.Windows.Forms.DataGridViewCellMouseEventArgs e)

@@ -171,12 +171,11 @@ namespace DbView
 		public static void UpdateMruCombo(ComboBox combo)
 		{
 			string sCurrText = combo.Text;
-			string tempStr = sCurrText;
 
-			if (tempStr.Length > 0)
+			if (sCurrText.Length > 0)
 			{
-				combo.Items.Remove(tempStr);
-				combo.Items.Insert(0, tempStr);
+				combo.Items.Remove(sCurrText);
+				combo.Items.Insert(0, sCurrText);
 				combo.Text = sCurrText;
 			}
 		}
