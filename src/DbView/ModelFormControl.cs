@@ -51,17 +51,17 @@ namespace DbView
 
 			combo.Items.Clear();
 
-			bool bTriggeredByChange = false;
+			bool bHasConnections = false;
 
 			string name;
 			foreach(connInfo cinf in m.ConnectionList)
 			{
 				name = FormatConnectionForDisplay(cinf);
 				combo.Items.Add(name);
-				bTriggeredByChange = true;
+				bHasConnections = true;
 			}
 
-			if (bTriggeredByChange)
+			if (bHasConnections)
 			{
 				// When the earlier index is out of range for the new list, the first item is
 				// selected. Index 0 is selected here anyway.

@@ -327,14 +327,14 @@ namespace DbView
 				return;
 			}
 
-			string rtf2 = 
+			string rtfHeader = 
 					@"{\rtf1\ansi\deff0"+"\n"+
 		  			@"{\colortbl;\red0\green0\blue0;\red255\green0\blue0;}"+"\n"+
 					@"{\fonttbl {\f0 Courier new;}}\fs16"+"\n";
-			string rtf3 = @"}";
+			string rtfEnd = @"}";
 			// Setting Rtf replaces the whole document, so the selection is back at the start
 			// before onNext runs.
-			theSource.Rtf = rtf2+ModifySource(source)+rtf3;
+			theSource.Rtf = rtfHeader+ModifySource(source)+rtfEnd;
 
 			onNext();
 		}
