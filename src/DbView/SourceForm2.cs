@@ -280,22 +280,19 @@ namespace DbView
 				searchStartPos = foundPos + searchVariable.Length;
 			}
 
-			// Now insert highlite code into the escaped text, at the escaped form of each position
-			string text = source;
-			source = RtfEscape(text);
-			for(int loopPos = 0; loopPos < foundTextPos.Count; loopPos++)
+			// Now build the escaped text, with the highlite codes around each match
+			System.Text.StringBuilder rtf = new System.Text.StringBuilder();
+			int copiedTo = 0;
+			foreach (int matchPos in foundTextPos)
 			{
-				// Walks the list from the last match backwards, so inserting text never shifts the
-				// positions still to be processed.
-				int i = foundTextPos.Count - loopPos - 1;	// do the lower positions first so previous insertions don't get moved
-				// The closing code goes in first so the match start position still holds for the
-				// opening insert on the next line.
-				source = source.Insert(RtfEscape(text.Substring(0, ((int)foundTextPos[i]) + searchVariable.Length)).Length, @"\cf1\b0 ");
-				source = source.Insert(RtfEscape(text.Substring(0, (int)foundTextPos[i])).Length, @"\b\cf2 ");
+				rtf.Append(RtfEscape(source.Substring(copiedTo, matchPos - copiedTo)));
+				rtf.Append(@"\b\cf2 ").Append(RtfEscape(source.Substring(matchPos, searchVariable.Length))).Append(@"\cf1\b0 ");
+				copiedTo = matchPos + searchVariable.Length;
 			}
+			rtf.Append(RtfEscape(source.Substring(copiedTo)));
 
 			// Each newline becomes an RTF \line so line breaks survive in the RTF body.
-			return source.Replace("\n", @"\line"+"\n");
+			return rtf.ToString().Replace("\n", @"\line"+"\n");
 		}
 
 		/// <summary>
