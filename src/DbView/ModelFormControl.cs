@@ -51,17 +51,14 @@ namespace DbView
 
 			combo.Items.Clear();
 
-			bool bHasConnections = false;
-
 			string name;
 			foreach(connInfo cinf in m.ConnectionList)
 			{
 				name = FormatConnectionForDisplay(cinf);
 				combo.Items.Add(name);
-				bHasConnections = true;
 			}
 
-			if (bHasConnections)
+			if (combo.Items.Count > 0)
 			{
 				// When the earlier index is out of range for the new list, the first item is
 				// selected. Index 0 is selected here anyway.
